@@ -24,7 +24,8 @@ namespace ObveNia
             return printDB;
         }
 
-        private string DataSource = "server=203.0.113.10;uid=<db_user>;pwd='<db_password>';database=<db_name>;Charset=utf8;";
+        // 配置文件 connectionStrings 的 PPprintDB 优先
+        private string DataSource = System.Configuration.ConfigurationManager.ConnectionStrings["PPprintDB"]?.ConnectionString ?? "server=203.0.113.10;uid=<db_user>;pwd='<db_password>';database=<db_name>;Charset=utf8;";
 
         private PPprintDB()
         {
