@@ -127,6 +127,12 @@ namespace ObveNia
         void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             DownloadModel m = (DownloadModel)e.UserState;
+            if (e.Error != null)
+            {
+                File.Delete(m.file.savePath);
+                client_DownloadFileFailed(m);
+                return;
+            }
             if ( m.DownNotify != null )
             {
                 m.DownNotify.Completed(m.file);
