@@ -75,7 +75,8 @@ namespace ValbeRex
             dataGrid_files.Items.Refresh();
         }
 
-        private void button_complete_Click(object sender, RoutedEventArgs e)
+        // 完成/拒绝 选中的订单，然后刷新
+        void procSelectedOrder(Func<PrintSellerModel, bool> proc, String failed)
         {
             UserPrintModel order = selectedOrder();
             if (order == null)
@@ -83,26 +84,21 @@ namespace ValbeRex
                 return;
             }
             mPrintSeller.Code = order.Code;
-            if (PPprintDB.getInstance().completeAllocatePrintOrder(mPrintSeller) == false)
+            if (proc(mPrintSeller) == false)
             {
-                MessageBox.Show("完成订单失败！");
+                MessageBox.Show(failed);
             }
             setPrintSeller(mPrintSeller);
         }
 
+        private void button_complete_Click(object sender, RoutedEventArgs e)
+        {
+            procSelectedOrder(PPprintDB.getInstance().completeAllocatePrintOrder, "完成订单失败！");
+        }
+
         private void button_reject_Click(object sender, RoutedEventArgs e)
         {
-            UserPrintModel order = selectedOrder();
-            if (order == null)
-            {
-                return;
-            }
-            mPrintSeller.Code = order.Code;
-            if (PPprintDB.getInstance().deleteAllocatePrintOrder(mPrintSeller) == false)
-            {
-                MessageBox.Show("拒绝订单失败！");
-            }
-            setPrintSeller(mPrintSeller);
+            procSelectedOrder(PPprintDB.getInstance().deleteAllocatePrintOrder, "拒绝订单失败！");
         }
 
         private void button_refresh_Click(object sender, RoutedEventArgs e)

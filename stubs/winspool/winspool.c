@@ -92,8 +92,8 @@ int ClosePrinter(void *handle)
 int GetPrinter(void *handle, int level, unsigned char *buf, int cb, int *needed)
 {
     const char *name = handle;
-    int size = sizeof(PRINTER_INFO_2A) + sizeof(DEVMODEA) + strlen(name) + 1;
     if (!handle || level != 2) return 0;
+    int size = sizeof(PRINTER_INFO_2A) + sizeof(DEVMODEA) + strlen(name) + 1;
     *needed = size;
     if (!buf || cb < size) return 0;
     PRINTER_INFO_2A *info = (PRINTER_INFO_2A *)buf;
