@@ -36,8 +36,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_addPrintOrder", _conn);
                     _comm.CommandType = CommandType.StoredProcedure;
                     // 订单编号
@@ -113,8 +113,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_updatePrintStatus", _conn);
                     _comm.CommandType = CommandType.StoredProcedure;
                     // 订单编号
@@ -158,8 +158,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_updatePrintPayStatus", _conn);
                     _comm.CommandType = CommandType.StoredProcedure;
 
@@ -304,14 +304,14 @@ namespace ObveNia
 
         public float getPrintPrice(string pageout)
         {
-            float rst = 0.1f;
+            float rst = 0.1f; // 默认价格，没有配置时也用它
             switch (pageout)
             {
                 case "1":
-                    rst = Convert.ToSingle(getWebConfig("pageout-1"));
+                    rst = Convert.ToSingle(getWebConfig("pageout-1") ?? (Object)rst);
                     break;
                 case "2":
-                    rst = Convert.ToSingle(getWebConfig("pageout-2"));
+                    rst = Convert.ToSingle(getWebConfig("pageout-2") ?? (Object)rst);
                     break;
             }
             return rst;
@@ -391,8 +391,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_saveConfig", _conn);
                     
                     _comm.CommandType = CommandType.StoredProcedure;
@@ -493,8 +493,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_deletePrintOrder", _conn);
                     _comm.CommandType = CommandType.StoredProcedure;
                     // 打印店铺登录用户名
@@ -520,8 +520,8 @@ namespace ObveNia
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
+                using (MySqlConnection _conn = new MySqlConnection(DataSource))
                 {
-                    MySqlConnection _conn = new MySqlConnection(DataSource);
                     MySqlCommand _comm = new MySqlCommand("pp_completePrintOrder", _conn);
                     _comm.CommandType = CommandType.StoredProcedure;
                     // 打印店铺登录用户名

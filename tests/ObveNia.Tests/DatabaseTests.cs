@@ -26,7 +26,7 @@ namespace ObveNia.Tests
         }
 
         // 网站的工作：店铺 和 订单分配
-        static void Sql(String sql, params Object[] values)
+        static Object Sql(String sql, params Object[] values)
         {
             using (MySqlConnection conn = new MySqlConnection(ConfigurationManager.ConnectionStrings["PPprintDB"].ConnectionString))
             {
@@ -36,7 +36,7 @@ namespace ObveNia.Tests
                     comm.Parameters.AddWithValue("@p" + i, values[i]);
                 }
                 conn.Open();
-                comm.ExecuteNonQuery();
+                return comm.ExecuteScalar();
             }
         }
 
@@ -60,6 +60,9 @@ namespace ObveNia.Tests
         [Fact]
         public void WebConfigAndPrices()
         {
+            Sql("DELETE FROM web_config WHERE keyname = 'pageout-1'");
+            Assert.Null(db.getWebConfig("pageout-1"));
+            Assert.Equal(0.1f, db.getPrintPrice("1"));
             Assert.True(db.setWebConfig("pageout-1", "0.2"));
             Assert.True(db.setWebConfig("pageout-2", "0.35"));
             Assert.Equal("0.2", db.getWebConfig("pageout-1"));
@@ -82,6 +85,26 @@ namespace ObveNia.Tests
             Assert.Equal(new[] { "upload/a.pdf", "upload/b.doc" }, found.PrintFiles.Select(f => f.savePath));
             Assert.Equal(2, db.getPrintOrderList(new UserPrintModel { Phone = phone }).Count);
             Assert.Equal(b.Code, db.getPrintOrderDataSet(new UserPrintModel { Code = b.Code }).Tables["content"].Rows[0]["code"]);
+        }
+
+        [Fact]
+        public void ListReadsCloseConnectionWhenPayStatusFails()
+        {
+            // 每次读列表都调用 pp_updatePrintPayStatus；它出错时也要关闭连接
+            Sql("CREATE OR REPLACE PROCEDURE pp_updatePrintPayStatus() BEGIN SIGNAL SQLSTATE '45000'; END");
+            try
+            {
+                long before = Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.PROCESSLIST"));
+                for (int i = 0; i < 20; i++)
+                {
+                    Assert.NotNull(db.getPrintOrderList(new UserPrintModel { Code = "none" }));
+                }
+                Assert.InRange(Convert.ToInt64(Sql("SELECT COUNT(*) FROM information_schema.PROCESSLIST")), 0, before + 1);
+            }
+            finally
+            {
+                Sql("CREATE OR REPLACE PROCEDURE pp_updatePrintPayStatus() BEGIN DO 0; END");
+            }
         }
 
         [Fact]
