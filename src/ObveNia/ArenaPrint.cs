@@ -68,8 +68,8 @@ namespace ObveNia
         DM_ICMINTENT = 0x01000000,
         DM_MEDIATYPE = 0x02000000,
         DM_DITHERTYPE = 0x04000000,
-        DM_PANNINGWIDTH = 0x20000000,
-        DM_PANNINGHEIGHT = 0x40000000,
+        DM_PANNINGWIDTH = 0x08000000,
+        DM_PANNINGHEIGHT = 0x10000000,
     }  
   
     /** 

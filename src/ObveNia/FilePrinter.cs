@@ -33,9 +33,10 @@ namespace ObveNia
 
         public int getPrintingCount()
         {
-            if (mPrintTask != null)
+            List<Object> tasks = mPrintTask; // 调度线程可能同时把 mPrintTask 置空
+            if (tasks != null)
             {
-                return mPrintTask.Count;
+                return tasks.Count;
             }
             else
             {
@@ -82,9 +83,11 @@ namespace ObveNia
                         {
                             foreach (Object model in mPrintTask.ToArray())
                             {
-                                printFile(model);
+                                if (printFile(model))
+                                {
+                                    mPrintCount++;
+                                }
                             }
-                            mPrintCount++;
                             mPrintTask = null;
                         }
                     }
@@ -154,7 +157,6 @@ namespace ObveNia
             ///
             /// 从服务器下载文件
             /// 
-            dm.savePath = AppConfig.getUrlPath2LocalPath(dm.savePath);
             string SaveFile = Path.GetFullPath(AppConfig.getUrlPath2LocalPath(dm.savePath));
             if (!File.Exists(SaveFile))
             {
@@ -166,12 +168,13 @@ namespace ObveNia
 
                 try
                 {
-                    if (DownloadManager.getInstance().hasFile(dm.savePath) == true)
+                    if (DownloadManager.getInstance().hasFile(dm.savePath) == false)
                     {
-                        WebClient myWebClient = new WebClient();
-                        DownloadManager.getInstance().addFile(dm.savePath, dm);
-                        myWebClient.DownloadFile(new Uri(dm.savePath), SaveFile);
-
+                        using (WebClient myWebClient = new WebClient())
+                        {
+                            DownloadManager.getInstance().addFile(dm.savePath, dm);
+                            myWebClient.DownloadFile(new Uri(dm.savePath), SaveFile);
+                        }
                     }
                 }
                 catch
@@ -217,14 +220,16 @@ namespace ObveNia
 
                         mPrinterSetting.ChangePrinterSetting(print_Setting.PrinterName, ref print_Setting, true);
 
-                        Process printerProcess = new Process();
-                        printerProcess.StartInfo.CreateNoWindow = true;
-                        printerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-                        printerProcess.StartInfo.UseShellExecute = true;
-                        printerProcess.StartInfo.FileName = dm.savePath;
-                        printerProcess.StartInfo.Verb = "print";//设置用打印机方式打开  
-                        printerProcess.Start();
-                        printerProcess.WaitForExit((1 + print_Setting.Copies / 100) * 4 * 1000);
+                        using (Process printerProcess = new Process())
+                        {
+                            printerProcess.StartInfo.CreateNoWindow = true;
+                            printerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+                            printerProcess.StartInfo.UseShellExecute = true;
+                            printerProcess.StartInfo.FileName = dm.savePath;
+                            printerProcess.StartInfo.Verb = "print";//设置用打印机方式打开  
+                            printerProcess.Start();
+                            printerProcess.WaitForExit((1 + print_Setting.Copies / 100) * 4 * 1000);
+                        }
                         this.PrintNotify(model, true);
                         return true;
                     }
@@ -232,7 +237,7 @@ namespace ObveNia
                 catch (Exception e)
                 {
                     this.PrintNotify(model, false);
-                    throw (e);
+                    return false;
                 }
             }
             return false;

@@ -21,6 +21,16 @@ namespace ObveNia.Tests
             }
         }
 
+        // 可执行的 "文档" 代替打印它的程序：运行时留下记录 dir/ran
+        static String PrintableDoc(String dir)
+        {
+            Directory.CreateDirectory(dir);
+            String script = Path.Combine(dir, "job.pdf");
+            File.WriteAllText(script, "#!/bin/sh\ntouch '" + dir + "/ran'\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            return script;
+        }
+
         [Fact]
         public void PrinterListHasCupsQueues()
         {
@@ -32,14 +42,8 @@ namespace ObveNia.Tests
         [Fact]
         public void PrintTaskPrintsWithCopiesAndDuplex()
         {
-            // 可执行的 "文档" 代替打印它的程序：运行时留下记录
             String dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            String script = Path.Combine(dir, "job.pdf");
-            File.WriteAllText(script, "#!/bin/sh\ntouch '" + dir + "/ran'\n");
-            Process.Start("chmod", "+x " + script).WaitForExit();
-
-            DocModel doc = new DocModel { savePath = script, PageOut = "2", Copies = 3 };
+            DocModel doc = new DocModel { savePath = PrintableDoc(dir), PageOut = "2", Copies = 3 };
             Assert.True(PrintManager.getInstance().addPrinter("ObvePrinter"));
             Assert.True(PrintManager.getInstance().addPrintTask(new UserPrintModel { PrintFiles = new List<DocModel> { doc } }));
             WaitStatus(doc);
@@ -54,6 +58,24 @@ namespace ObveNia.Tests
             h.Free();
             Assert.Equal(3, dm.dmCopies);
             Assert.Equal((short)PageDuplex.DMDUP_VERTICAL, dm.dmDuplex);
+        }
+
+        [Fact]
+        public void PrintTaskDownloadsServerFileAndGoesOnAfterFailure()
+        {
+            // 文件服务器上的文件先下载；没有程序能打印它（Process.Start 出错），同一批的下一个文件照样打印
+            String local = Path.GetFullPath(Path.Combine(AppConfig.CurrentDirectory, "upload/order1.pdf"));
+            File.Delete(local);
+            DocModel served = new DocModel { savePath = AppConfig.getServerFile2UrlPath("upload/order1.pdf"), PageOut = "2", Copies = 1 };
+            DocModel next = new DocModel { savePath = PrintableDoc(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))), PageOut = "2", Copies = 1 };
+            PrintManager.getInstance().addPrinter("ObvePrinter");
+            Assert.True(PrintManager.getInstance().addPrintTask(new UserPrintModel { PrintFiles = new List<DocModel> { served, next } }));
+            WaitStatus(next);
+
+            Assert.Equal(local, served.savePath);
+            Assert.Equal("served by the file server\n", File.ReadAllText(local));
+            Assert.Equal("Failed", served.PrintStatus);
+            Assert.Equal("Printed", next.PrintStatus);
         }
 
         [Fact]
