@@ -31,9 +31,12 @@ namespace ObveNia
 
         public static DownloadManager getInstance()
         {
-            if (fileManager == null)
+            lock (typeof(DownloadManager))
             {
-                fileManager = new DownloadManager();
+                if (fileManager == null)
+                {
+                    fileManager = new DownloadManager();
+                }
             }
 
             return fileManager;
@@ -127,7 +130,8 @@ namespace ObveNia
         void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             DownloadModel m = (DownloadModel)e.UserState;
-            if (e.Error != null)
+            ((WebClient)sender).Dispose();
+            if (e.Error != null || e.Cancelled)
             {
                 File.Delete(m.file.savePath);
                 client_DownloadFileFailed(m);
