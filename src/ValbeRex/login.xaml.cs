@@ -46,7 +46,8 @@ namespace ValbeRex
                 w.setPrintSeller(ps);
                 w.Show();
 
-                LocalTextFile.Write(AppConfig.CurrentDirectory + "/login.txt", JsonHelper.SerializeObject(ps));
+                // 只记住账号，不保存密码
+                LocalTextFile.Write(AppConfig.CurrentDirectory + "/login.txt", JsonHelper.SerializeObject(new PrintSellerModel { Email = ps.Email }));
                 this.Close();
             }
             else
