@@ -2,7 +2,7 @@
  * Stand-in for the Windows spooler (winspool.drv), for running the project under Mono on Linux.
  * Not the real DLL: only the functions that src/ObveNia imports. It keeps the default printer's
  * name and each printer's DEVMODE as files in the folder named by $WINSPOOL_DIR (else ".").
- * The DEVMODE layout is the one in src/ObveNia/ArenaPrint.cs, PRINTER_INFO_2 the one in WinSpool.cs.
+ * The DEVMODE layout is the one in src/ObveNia/DevMode.cs, PRINTER_INFO_2 the one in WinSpool.cs.
  * Build: gcc -shared -fPIC -o libwinspool.drv.so winspool.c  (Mono finds it on LD_LIBRARY_PATH)
  */
 #include <stdio.h>

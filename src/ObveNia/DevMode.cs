@@ -33,7 +33,7 @@ namespace ObveNia
          public short dmCollate;              //dm_Collate;  
          [MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValTStr, SizeConst = 32)]
          public string dmFormName;            //dm_FormName;  
-         public short dmUnusedPadding;      //dm_LogPixels;  
+         public short dmLogPixels;          //dm_LogPixels;  
          public short dmBitsPerPel;          //dm_BitsPerPel;  
          public int dmPelsWidth;            //dm_PelsWidth;  
          public int dmPelsHeight;           //dm_PelsHeight;  
