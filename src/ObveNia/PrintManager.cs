@@ -54,7 +54,7 @@ namespace ObveNia
         {
             if (printDev.ContainsKey(name) == false)
             {
-                FilePrinter fp = new FilePrinter(this, name as String);
+                FilePrinter fp = new FilePrinter(this, name);
                 printDev.Add(name, fp);
             }
             return true;

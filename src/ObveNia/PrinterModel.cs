@@ -38,7 +38,7 @@ namespace ObveNia
 
         public PrinterModel()
         {
-            this.PrintedCount = 0;
+            this.PrintingCount = 0;
             this.PrintedCount = 0;
             this.Enable = false;
         }
