@@ -349,8 +349,6 @@ namespace ObveNia
         public string getWebConfig(string key)
         {
 
-            string outstr = null;
-
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
@@ -370,9 +368,7 @@ namespace ObveNia
 
                     if (dt.Rows.Count > 0)
                     {
-                        string str = dt.Rows[0][2].ToString();
-
-                        return str;
+                        return dt.Rows[0][2].ToString();
                     }
                     else
                     {
@@ -382,7 +378,7 @@ namespace ObveNia
             }
             catch
             {
-                return outstr;
+                return null;
             }
         }
 
@@ -604,8 +600,6 @@ namespace ObveNia
         // 打印店铺登录
         public string Login(PrintSellerModel model)
         {
-            string outstr = null;
-
             try
             {
                 lock (typeof(ObveNia.PPprintDB))
@@ -627,9 +621,7 @@ namespace ObveNia
 
                     if(dt.Rows.Count > 0)
                     {
-                        string str = dt.Rows[0][0].ToString();
-
-                        return str;
+                        return dt.Rows[0][0].ToString();
                     }
                     else
                     {
@@ -639,7 +631,7 @@ namespace ObveNia
             }
             catch
             {
-                return outstr;
+                return null;
             }
         }
     }
