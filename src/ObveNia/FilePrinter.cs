@@ -202,8 +202,7 @@ namespace ObveNia
                     lock (this)
                     {
 
-                        String strPrinterName;
-                        strPrinterName = this.mPrinterName + dm.PageOut;//替换掉默认打印机名称
+                        String strPrinterName = this.mPrinterName + dm.PageOut;//替换掉默认打印机名称
                         Externs.SetDefaultPrinter(strPrinterName);
                         PrinterSettings print_Setting = new PrinterSettings();
                         print_Setting.PrinterName = strPrinterName;
@@ -246,8 +245,7 @@ namespace ObveNia
 
         public int PrintNotify(Object file, Object status)
         {
-            bool bstatus = (bool)status;
-            if (bstatus == true)
+            if ((bool)status)
             {
                 mPrintTask.Remove(file);
             } 

@@ -115,8 +115,7 @@ namespace ObveNia
         public int PrintNotify(Object file, Object status)
         {
             DocModel doc = file as DocModel;
-            bool bstatus = (bool)status;
-            if (bstatus == true)
+            if ((bool)status)
             {
                 doc.PrintStatus = "Printed";
             }
